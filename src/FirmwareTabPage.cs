@@ -76,7 +76,7 @@ namespace RackUtils
 					components.Dispose();
 
 				// Closing the tab also drops the host connection if it is still up.
-				if (Main.Hci != null && Main.Hci.ConnectionState == Ems.Comms.ConnectionState.Connected)
+				if (Main.Hci != null && Main.Hci.ConnectionState == HostComputerInterface.ConnectionState.Open)
 					Main.Hci.Disconnect();
 			}
 			base.Dispose(disposing);
@@ -352,7 +352,7 @@ namespace RackUtils
 			be.Write(p6, ref i);
 			be.Write(p7, ref i);
 
-			SendRawMessage(ADM.MessageCode.DiagnosisCommand, new ADM.MessageFlags(),
+			SendRawMessage(ADM.MessageCode.DiagnosticRequest, new ADM.MessageFlags(),
 				be);
 		}
 
@@ -506,10 +506,6 @@ namespace RackUtils
 			Stream admStream = _adm.OpenRawDownloadStream();
 			_adm.StartDownload(false);//not verbose
 
-			// Handlers are attached on every download, after the download has already started.
-			_adm.onDownloadProgress += new DownloadProgressHandler(HandleDownloadProgress);
-			_adm.onDownloadComplete += new DownloadResultHandler(HandleDownloadResult);
-			
 			string str;
 			do
 			{
@@ -672,6 +668,9 @@ namespace RackUtils
 		public void HandleConnectedEvent(object sender, HostComputerInterface.ReplyHCIEventArgs args) 
 		{
 			_adm = ADM.UDPADM.newAdmConnection(Main.HostName);
+			// Attached once for each connection's link, before any download on it starts.
+			_adm.onDownloadProgress += new DownloadProgressHandler(HandleDownloadProgress);
+			_adm.onDownloadComplete += new DownloadResultHandler(HandleDownloadResult);
 		}
 
 		private void button1_Click(object sender, EventArgs args)

@@ -86,14 +86,15 @@ namespace RackUtils
 				this._tabControl.TabPages.Add(this._timeTabPage);
 
 			this._unMuteTabPage = new UnMuteTabPage(this);
-			if (GetConfigBool("unMuteTabEnabled`"))
+			if (GetConfigBool("unMuteTabEnabled"))
 				this._tabControl.TabPages.Add(this._unMuteTabPage);
 
 			// These handlers are attached before any connection can be opened, so no connect,
-			// disconnect or broadcast event can arrive unhandled.
+			// disconnect, broadcast or time event can arrive unhandled.
 			this._hci.AttachConnectEvent(new HostComputerInterface.ReplyConnectionHandler(HandleConnectedEvent));
 			this._hci.AttachDisconnectEvent(new HostComputerInterface.ReplyDisconnectionHandler(HandleDisconnectedEvent));
 			this._hci.AttachBCastEvent(new HostComputerInterface.ReplyBCastHandler(HandleBroadcastEvent));
+			this._hci.AttachTimeEvent(new HostComputerInterface.ReplyTimeHandler(this._timeTabPage.HandleTimeEvent));
 
 			// 5475 days is 15 × 365, so remoting leases on this client effectively never expire
 			// while the tool is running.
@@ -526,9 +527,8 @@ namespace RackUtils
 		#region Messages
 		public void HandleBroadcastEvent(object sender, HostComputerInterface.ReplyHCIBCastEventArgs args)
 		{
-			// Rows are trimmed before the new one is added, so the list can hold the limit plus
-			// one. With 200 set, it holds 201 rows.
-			while (this._messageList.Items.Count > this._numberOfMessagesNumericUpDown.Value)
+			// Rows are trimmed before the new one is added, so the list holds at most the limit.
+			while (this._messageList.Items.Count >= this._numberOfMessagesNumericUpDown.Value)
 				this._messageList.Items.RemoveAt(0);
 
 			// The first three characters are stripped only from the copy given to the firmware

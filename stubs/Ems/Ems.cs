@@ -1,0 +1,5 @@
+// Stand-in for the maker's Ems library: the reset types the ADM link takes.
+namespace Ems
+{
+	public enum ResetType { Soft, Hard }
+}
