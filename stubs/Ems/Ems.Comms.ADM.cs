@@ -132,9 +132,16 @@ namespace Ems.Comms.ADM
 			return Convert.ToInt32(Regex.Match(message.Substring(3), @"\d+").Value);
 		}
 
+		/// <summary>
+		/// A datagram the matrix refuses is lost like any other; the bytes it reports show it.
+		/// </summary>
 		private void Send(byte[] datagram)
 		{
-			_udp.Send(datagram, datagram.Length);
+			try
+			{
+				_udp.Send(datagram, datagram.Length);
+			}
+			catch (SocketException) { }
 		}
 
 		/// <summary>
