@@ -153,11 +153,11 @@ namespace RackUtils.Tests
 			WaitFor(() => Log.Lines.Length == 3);
 			Assert.Equal("time set 2030-01-02 03:04:05", Log.Lines[2]);
 
-			picker.Value = new DateTime(2001, 1, 1);
-			WaitFor(() => Log.Lines.Length == 4);
-			Assert.Equal("time set 2001-01-01 00:00:00", Log.Lines.Last());
+			// The rack's clock set elsewhere: 2001-01-01, in seconds since 1970.
+			Form.Hci.RequestTimeAction(978307200);
 			Click("_requestTimeButton");
 			WaitFor(() => picker.Value.Year == 2001);
+			Assert.InRange(picker.Value, new DateTime(2001, 1, 1), new DateTime(2001, 1, 1, 0, 0, 3));
 			Assert.StartsWith("time status 2001-01-01 00:00:0", Log.Lines.Last());
 
 			Click("_setTimeButton");
