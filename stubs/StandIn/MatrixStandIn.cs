@@ -184,7 +184,7 @@ namespace StandIn
 		}
 
 		/// <summary>
-		/// Progress goes out every 16 datagrams, the result at the end; both carry the bytes
+		/// Progress goes out every 64 datagrams, the result at the end; both carry the bytes
 		/// received.
 		/// </summary>
 		private void ReceiveDownload()
@@ -206,7 +206,7 @@ namespace StandIn
 							for (int i = 1; i < datagram.Length; i++)
 								if (datagram[i] == '\n')
 									_downloadLines++;
-							if (++_downloadDatagrams % 16 == 0)
+							if (++_downloadDatagrams % 64 == 0)
 								Broadcast(3, (int)MessageCode.DownloadProgress, ";0 received " + _downloadBytes + " bytes");
 							break;
 						case UDPADM.End:
