@@ -65,9 +65,12 @@ namespace HostComputerInterface
 
 	/// <summary>
 	/// A frame is the 16-bit big-endian length of what follows, a one-byte type, then the payload.
+	/// Times are seconds since 1 January 1970.
 	/// </summary>
 	public static class HciFrame
 	{
+		public static readonly DateTime FirstJan1970 = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+
 		public const byte Request = 1, SystemMessages = 2, CpuReset = 3, TimeAction = 4, TimeStatus = 5,
 			ConfControl = 6, Broadcast = 16, TimeReply = 17;
 
@@ -127,8 +130,6 @@ namespace HostComputerInterface
 	/// </summary>
 	public class HCI
 	{
-		private static readonly DateTime FirstJan1970 = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-
 		private readonly object _lock = new object();
 		private TcpClient _client;
 		private NetworkStream _stream;
@@ -197,7 +198,7 @@ namespace HostComputerInterface
 		/// </summary>
 		public int RequestTimeAction()
 		{
-			return RequestTimeAction((uint)(DateTime.UtcNow - FirstJan1970).TotalSeconds);
+			return RequestTimeAction((uint)(DateTime.UtcNow - HciFrame.FirstJan1970).TotalSeconds);
 		}
 
 		public int RequestTimeAction(uint seconds)

@@ -10,6 +10,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using Ems.Comms.ADM;
+using Ems.Common;
 using HostComputerInterface;
 
 namespace StandIn
@@ -17,7 +18,6 @@ namespace StandIn
 	public class MatrixStandIn
 	{
 		public const int HciPort = 2053;
-		private static readonly DateTime FirstJan1970 = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 
 		private readonly TextWriter _log;
 		private readonly TcpListener _listener;
@@ -78,11 +78,11 @@ namespace StandIn
 
 		public void Broadcast(int messageClass, int code, string text)
 		{
-			byte[] payload = new byte[3 + text.Length];
-			payload[0] = (byte)messageClass;
-			payload[1] = (byte)(code >> 8);
-			payload[2] = (byte)code;
-			Encoding.ASCII.GetBytes(text, 0, text.Length, payload, 3);
+			BigEndianByteArray payload = new BigEndianByteArray(3 + text.Length);
+			int offset = 0;
+			payload.Write((byte)messageClass, ref offset);
+			payload.Write((ushort)code, ref offset);
+			Encoding.ASCII.GetBytes(text, 0, text.Length, payload, offset);
 			Send(HciFrame.Broadcast, payload);
 		}
 
@@ -175,12 +175,12 @@ namespace StandIn
 
 		private static long Now()
 		{
-			return (long)(DateTime.UtcNow - FirstJan1970).TotalSeconds;
+			return (long)(DateTime.UtcNow - HciFrame.FirstJan1970).TotalSeconds;
 		}
 
 		private static string Format(long seconds)
 		{
-			return FirstJan1970.AddSeconds(seconds).ToString("yyyy-MM-dd HH:mm:ss");
+			return HciFrame.FirstJan1970.AddSeconds(seconds).ToString("yyyy-MM-dd HH:mm:ss");
 		}
 
 		/// <summary>

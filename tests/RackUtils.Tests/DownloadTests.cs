@@ -7,8 +7,6 @@ namespace RackUtils.Tests
 {
 	public class DownloadTests : FormTest
 	{
-		private const string FirmwareInfo = "diagnostic FirmwareInfo 1 0 0 0 0 0 0";
-
 		private TextBox Result
 		{
 			get { return Find<TextBox>("_downloadCompleteTextbox"); }

@@ -20,6 +20,7 @@ namespace RackUtils.Tests
 	/// </summary>
 	public abstract class FormTest : IDisposable
 	{
+		protected const string FirmwareInfo = "diagnostic FirmwareInfo 1 0 0 0 0 0 0";
 		protected readonly MatrixLog Log = new MatrixLog();
 		protected readonly RackUtils Form;
 		protected MatrixStandIn Matrix;

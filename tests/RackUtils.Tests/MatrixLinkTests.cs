@@ -9,8 +9,6 @@ namespace RackUtils.Tests
 {
 	public class MatrixLinkTests : FormTest
 	{
-		private const string FirmwareInfo = "diagnostic FirmwareInfo 1 0 0 0 0 0 0";
-
 		[Fact]
 		public void ConnectReachesConnectedAndRequestsSystemMessagesAndFirmwareInfo()
 		{
