@@ -8,6 +8,7 @@ namespace RackUtils
 	using System.Windows.Forms;
 	using System.Threading;
 	using System.Text;
+	using System.Linq;
 
 	using Ems.Comms.ADM;
 	using Ems.Model.Configuration;
@@ -59,6 +60,7 @@ namespace RackUtils
 		private System.ComponentModel.Container components = null;
 		Thread downloadThread = null;
 		bool _downloading = false;
+		string _downloadFilename = null;
 		bool _selectionChangeBeingCommitted = false;
 		bool _changing = false;
 
@@ -362,8 +364,8 @@ namespace RackUtils
 		}
 
 		/// <summary>
-		/// Expects exactly seven space-separated words in the form of the samples below; any other
-		/// shape throws.
+		/// Expects seven space-separated words in the form of the samples below, the last one the
+		/// rest of the line; any other shape throws.
 		/// </summary>
 		public void CheckPanelFirmwareMessage(string message)
 		{
@@ -371,7 +373,7 @@ namespace RackUtils
 			//panel firmware 2 type NONE version ---
 			//panel firmware 3 type MITSUBISHI version D,00,23
 			//panel firmware 4 type SONY version D,02,18
-			string[] words = message.Split(' ');
+			string[] words = message.Split(new char[] { ' ' }, 7);
 			if (words.Length != 7)
 				throw new Exception("expected 7 words");
 
@@ -476,6 +478,7 @@ namespace RackUtils
 				_downloadCompleteTextbox.Text = "";
 				_downloadProgressBar.Value = 0;
 				_downloadProgressBar.Visible = true;
+				_downloadFilename = _firmwareFilenameCombo.Text;
 				downloadThread = new Thread(new ThreadStart(DownloadThread));
 				downloadThread.Start();				
 			}
@@ -499,30 +502,45 @@ namespace RackUtils
 		private void DownloadThread()
 		{
 			_downloading = true;
-			// Reads the path from the combo text on the worker thread, not from the selected
+			// Reads the path the combo text held when Download was clicked, not the selected
 			// Firmware object.
-			StreamReader firmwareReader = new StreamReader(_firmwareFilenameCombo.Text);
-
-			Stream admStream = _adm.OpenRawDownloadStream();
-			_adm.StartDownload(false);//not verbose
-
-			string str;
-			do
+			StreamReader firmwareReader = null;
+			Stream admStream = null;
+			try
 			{
-				str = firmwareReader.ReadLine();
-				if (str != null)
-				{
-					// ReadLine strips line endings, so each line is sent with a single "\n" as
-					// ASCII.
-					str += "\n";
-					byte[] bytebuf = Encoding.ASCII.GetBytes(str);
-					admStream.Write(bytebuf, 0, bytebuf.Length);
-				}
-			}
-			while (str != null);
+				firmwareReader = new StreamReader(_downloadFilename);
 
-			firmwareReader.Close();
-			admStream.Close();
+				admStream = _adm.OpenRawDownloadStream();
+				_adm.StartDownload(false);//not verbose
+
+				string str;
+				do
+				{
+					str = firmwareReader.ReadLine();
+					if (str != null)
+					{
+						// ReadLine strips line endings, so each line is sent with a single "\n" as
+						// ASCII.
+						str += "\n";
+						byte[] bytebuf = Encoding.ASCII.GetBytes(str);
+						admStream.Write(bytebuf, 0, bytebuf.Length);
+					}
+				}
+				while (str != null);
+			}
+			catch (Exception e)
+			{
+				// A file or link that fails ends the download as Failed, on the form's thread.
+				Debug.WriteLine(e);
+				BeginInvoke(new DownloadResultHandler(HandleDownloadResult), DownloadResult.Failed, TimeSpan.Zero);
+			}
+			finally
+			{
+				if (firmwareReader != null)
+					firmwareReader.Close();
+				if (admStream != null)
+					admStream.Close();
+			}
 		}
 
 		private void HandleDownloadResult(DownloadResult result, TimeSpan time)
@@ -608,7 +626,7 @@ namespace RackUtils
 						Firmware exists = null;
 						// Comparing trimmed, lower-cased filenames keeps only one entry per file,
 						// the newest at the top.
-						foreach (Firmware item in _firmwareFilenameCombo.Items)
+						foreach (Firmware item in _firmwareFilenameCombo.Items.OfType<Firmware>())
 						{
 							if (item.Filename.Trim().ToLower() == fw.Filename.Trim().ToLower())
 							{
@@ -627,7 +645,7 @@ namespace RackUtils
 					_firmwareHeaderTextbox.Text += MissingLabel;
 				}
 			}
-			catch (Exception e) { Debug.WriteLine(e); }
+			catch (Exception e) { Debug.WriteLine(e); _firmwareHeaderTextbox.Text += e.Message; }
 			finally { _changing = false; }
 		}
 

@@ -383,27 +383,34 @@ namespace RackUtils
 
 		public void Connect()
 		{
+			// Only the HCI connect runs on this thread; the controls are read and changed on the
+			// form's own thread through Invoke.
 			try
 			{
-				UInt16 port = Convert.ToUInt16(this._hostPortNumeric.Value);
+				UInt16 port = 0;
+				string address = null;
+				this.Invoke(new Connector(delegate {
+					port = Convert.ToUInt16(this._hostPortNumeric.Value);
+					address = this._hostAddressTextBox.Text; }));
 				// The same port is passed twice. A return value of zero counts as success; any
 				// other value shows Failed.
-				if (this._hci.Connect(port,port,this._hostAddressTextBox.Text) == 0)
+				if (this._hci.Connect(port,port,address) == 0)
 				{
 					// The connected handling runs directly here on success as well as from the
 					// attached connect event.
-					this.HandleConnectedEvent(this, null);
-					this.FillKeysetsListBox();
+					this.Invoke(new Connector(delegate {
+						this.HandleConnectedEvent(this, null);
+						this.FillKeysetsListBox(); }));
 				}
 				else
 				{					
-					this.SetConnectionState(ConnectionState.Failed);
+					this.Invoke(new Connector(delegate { this.SetConnectionState(ConnectionState.Failed); }));
 				}
 			}
 			catch(Exception ex)
 			{
 				System.Console.WriteLine(ex.ToString());
-				this.SetConnectionState(ConnectionState.Failed);
+				this.Invoke(new Connector(delegate { this.SetConnectionState(ConnectionState.Failed); }));
 			}
 		}
 

@@ -77,6 +77,7 @@ namespace RackUtils
 			this._rackTimePicker.CustomFormat = "dd/MM/yyyy HH:mm:ss";
 			this._rackTimePicker.Format = System.Windows.Forms.DateTimePickerFormat.Custom;
 			this._rackTimePicker.Location = new System.Drawing.Point(8, 6);
+			this._rackTimePicker.MinDate = new System.DateTime(1970, 1, 1, 0, 0, 0, 0);
 			this._rackTimePicker.Name = "_rackTimePicker";
 			this._rackTimePicker.Size = new System.Drawing.Size(137, 20);
 			this._rackTimePicker.TabIndex = 5;
@@ -113,8 +114,10 @@ namespace RackUtils
 			
 			InhibitNextRackTimePickerChange = true;
 			// Whole seconds since 1 January 1970 from the rack, e.g. 86400 shows as 2 January 1970
-			// 00:00:00. The flag stops this display update from being sent back to the rack.
+			// 00:00:00. The flag stops this display update from being sent back to the rack, and
+			// is cleared after it, as a time equal to the one shown raises no change.
 			_rackTimePicker.Value = FirstJan1970.AddSeconds(time);
+			InhibitNextRackTimePickerChange = false;
 		}
 		private void RequestTimeButton_Click(object sender, System.EventArgs e)
 		{
@@ -127,15 +130,14 @@ namespace RackUtils
 			if (!InhibitNextRackTimePickerChange)
 			{
 				// Despite the name this is seconds since 1970, e.g. 1 January 1970 00:01:00 gives
-				// 60. Convert.ToUInt32 rounds and throws OverflowException for a picked time
-				// before 1970.
+				// 60. Convert.ToUInt32 rounds; the picker's MinDate keeps a picked time from
+				// falling before 1970.
 				double ms = (_rackTimePicker.Value.Subtract(FirstJan1970).TotalMilliseconds/1000 );
 				Main.Hci.RequestTimeAction( Convert.ToUInt32( ms ) ); 
 
 				
 			}
-			// Cleared on every change, so the flag covers only one ValueChanged; if a set leaves
-			// the value unchanged, the flag stays up and the next picked time is not sent.
+			// Cleared on every change, so the flag covers only one ValueChanged.
 			InhibitNextRackTimePickerChange = false;
 		}
 	}

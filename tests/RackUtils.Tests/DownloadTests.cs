@@ -52,6 +52,25 @@ namespace RackUtils.Tests
 		}
 
 		[Fact]
+		public void AFileGoneBeforeTheDownloadEndsItAsFailedAndTheNextOneRuns()
+		{
+			string file = WriteFirmware("HDRRACK 2.1.0", 10);
+			Connect();
+			Find<ComboBox>("_firmwareFilenameCombo").Text = file;
+			File.Move(file, file + ".gone");
+			Answer("Yes");
+			Find<Button>("_downloadButton").PerformClick();
+			WaitFor(() => Result.Text != "");
+			Assert.StartsWith("Download finished : Failed : ", Result.Text);
+
+			File.Move(file + ".gone", file);
+			Result.Text = "";
+			Download(file);
+			WaitFor(() => Result.Text != "");
+			Assert.StartsWith("Download finished : Success : ", Result.Text);
+		}
+
+		[Fact]
 		public void ALostConnectionEndsTheDownloadAsFailed()
 		{
 			Connect();

@@ -29,6 +29,8 @@ namespace RackUtils.Tests
 
 		protected FormTest()
 		{
+			// As under a debugger: a control touched off its own thread throws.
+			Control.CheckForIllegalCrossThreadCalls = true;
 			SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
 			Server = new ConfigurationServer("sample.xml");
 			Server.Start(ConfigurationServer.Port);

@@ -72,6 +72,11 @@ namespace RackUtils.Tests
 			Assert.Equal("rack firmware 2.1.0", Find<TextBox>("_rackVersionTextbox").Text);
 			Assert.Equal(new[] { "3", "SONY", "D,02,18" }, slots.Items[2].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text));
 			Assert.Equal("-", slots.Items[3].SubItems[1].Text);
+
+			// A version may hold a space.
+			Matrix.Broadcast("3 SetupPanelStatus ;0 panel firmware 1 type IRIS3 version - 4,00,57");
+			WaitFor(() => slots.Items[0].SubItems[1].Text == "IRIS3");
+			Assert.Equal("- 4,00,57", slots.Items[0].SubItems[2].Text);
 		}
 
 		[Fact]
@@ -158,9 +163,28 @@ namespace RackUtils.Tests
 			Assert.InRange(picker.Value, new DateTime(2001, 1, 1), new DateTime(2001, 1, 1, 0, 0, 3));
 			Assert.StartsWith("time status 2001-01-01 00:00:0", Log.Lines.Last());
 
+			// An answer equal to the time shown, as two in the same second are, changes nothing;
+			// the time picked next is still sent.
+			ListView messages = Find<ListView>("_messageList");
+			int lines;
+			do
+			{
+				lines = Log.Lines.Length;
+				Click("_requestTimeButton");
+				Click("_requestTimeButton");
+				WaitFor(() => Log.Lines.Length == lines + 2);
+				// A broadcast follows the answers on the link, so the form has taken both once it shows.
+				Matrix.Broadcast(3, 77, ";0 " + lines);
+				WaitFor(() => messages.Items.Cast<ListViewItem>().Any(i => i.SubItems[3].Text == ";0 " + lines));
+			}
+			while (Log.Lines[lines] != Log.Lines[lines + 1]);
+			picker.Value = new DateTime(2030, 1, 2, 3, 4, 5);
+			WaitFor(() => Log.Lines.Length == lines + 3);
+			Assert.Equal("time set 2030-01-02 03:04:05", Log.Lines.Last());
+
 			Click("_setTimeButton");
-			WaitFor(() => Log.Lines.Length == 6);
-			DateTime set = DateTime.ParseExact(Log.Lines[5].Substring("time set ".Length), "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+			WaitFor(() => Log.Lines.Length == lines + 4);
+			DateTime set = DateTime.ParseExact(Log.Lines.Last().Substring("time set ".Length), "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
 			Assert.InRange((DateTime.UtcNow - set).TotalSeconds, -1, 3);
 		}
 	}

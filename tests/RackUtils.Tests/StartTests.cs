@@ -53,6 +53,15 @@ namespace RackUtils.Tests
 		}
 
 		[Fact]
+		public void ANameTypedWithATrailingSpaceIsReadAndSelected()
+		{
+			string path = WriteFirmware("HDRRACK 2.1.0", 2);
+			Find<ComboBox>("_firmwareFilenameCombo").Text = path + " ";
+			Application.DoEvents();
+			Assert.Equal(path, Form.FirmwareTabPage.CurrentFirmware.ToString());
+		}
+
+		[Fact]
 		public void HelpAboutOpensTheAboutBox()
 		{
 			Answer("OK");
