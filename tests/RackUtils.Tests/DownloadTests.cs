@@ -58,8 +58,7 @@ namespace RackUtils.Tests
 			Connect();
 			Find<ComboBox>("_firmwareFilenameCombo").Text = file;
 			File.Move(file, file + ".gone");
-			Answer("Yes");
-			Find<Button>("_downloadButton").PerformClick();
+			Download(file);
 			WaitFor(() => Result.Text != "");
 			Assert.StartsWith("Download finished : Failed : ", Result.Text);
 
