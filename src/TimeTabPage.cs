@@ -129,11 +129,10 @@ namespace RackUtils
 			// the flag just before it.
 			if (!InhibitNextRackTimePickerChange)
 			{
-				// Despite the name this is seconds since 1970, e.g. 1 January 1970 00:01:00 gives
-				// 60. Convert.ToUInt32 rounds; the picker's MinDate keeps a picked time from
-				// falling before 1970.
-				double ms = (_rackTimePicker.Value.Subtract(FirstJan1970).TotalMilliseconds/1000 );
-				Main.Hci.RequestTimeAction( Convert.ToUInt32( ms ) ); 
+				// Seconds since 1970, e.g. 1 January 1970 00:01:00 gives 60. Convert.ToUInt32
+				// rounds; the picker's MinDate keeps a picked time from falling before 1970.
+				double seconds = (_rackTimePicker.Value.Subtract(FirstJan1970).TotalMilliseconds/1000 );
+				Main.Hci.RequestTimeAction( Convert.ToUInt32( seconds ) ); 
 
 				
 			}
