@@ -35,7 +35,7 @@ namespace RackUtils
                     if ( reader.Read()!='0' ) 					throw new Exception();
 
                     //	Read # hex bytes in record; count field + data field + checksum field
-                    int count = (int)ReadSByte(reader);
+                    int count = ReadSByte(reader);
 
                     // The checksum is the low byte of the sum of count, address, data and checksum
                     // bytes, so summing all but the last byte and complementing must equal the
@@ -73,10 +73,8 @@ namespace RackUtils
                     // header regardless.
                     Debug.Assert( ff==chksm );
 
-                    string fwItem = desc;
-
                     // Splitting into at most two parts keeps spaces inside the version text.
-                    string[] fwDesc = fwItem.Split(new char[] { ' ' }, 2);
+                    string[] fwDesc = desc.Split(new char[] { ' ' }, 2);
 
                     // A bare "MAP" header has no version text, so it is rewritten as type HDRMAP
                     // with an empty version so it still passes the two-field check below.
@@ -146,8 +144,7 @@ namespace RackUtils
 
             string s = ""+n[0]+n[1];
 
-            byte b = Convert.ToByte(s, 16);
-            return b;
+            return Convert.ToByte(s, 16);
         }
 
         protected Firmware(FileInfo fileInfo, string version)

@@ -162,7 +162,7 @@ namespace RackUtils
 				foreach (ushort conf in ConvertToUShorts(_unMuteConferenceNumberTextBox.Text))
 				{
 					HCIConfControlAction action=new HCIConfControlAction();
-					action.ConfNo		=Convert.ToUInt16(conf);
+					action.ConfNo		=conf;
 					// The port list is parsed again for each conference, so every conference gets
 					// the same ports and flags.
 					ushort[] ports		=ConvertToUShorts(_unMutePortNumberTextBox.Text);
