@@ -413,7 +413,7 @@ namespace RackUtils
 			{
 				ListViewItem item = _panelFirmwareListView.Items.Add("" + (i+1));
 				System.Diagnostics.Debug.Assert (item.Index == i);
-				item.SubItems.Add ("-");
+				item.SubItems.Add (EmptyPanelFirmwareType);
 				item.SubItems.Add ("-");
 			}
 		}
